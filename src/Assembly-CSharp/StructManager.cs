@@ -75,3 +75,25 @@ public class GearBundle
         }
     }
 }
+
+[Serializable]
+public struct NoteData
+{
+    public NOTE type;
+    public int index;
+    public double headMilliSec;
+    public double tailMilliSec;
+}
+
+[Serializable]
+public class MusicInfo
+{
+    public string title;
+    public string artist;
+    public string url;
+    public string version;
+    public float bpm;
+    public int time;
+    public MUSIC_CATEGORY musicCategory;
+    public STORY_CATEGORY storyCategory;
+}
