@@ -89,9 +89,11 @@ public static class Program
     {
         EditGenerator.editFolder = folder;
         Scene.Build(true);
-        Show("열기");
+        Console.WriteLine("[열기]");
+        Show();
         foreach (string action in actions)
         {
+            Console.WriteLine($"[{action}]");
             string[] parts = action.Split(':');
             EditMusicBundle bundle = EditGenerator.Instance.bundle;
             switch (parts[0])
@@ -115,15 +117,14 @@ public static class Program
                 Singleton<EditDirectory>.Instance.OnConfirm();
             }
             Engine.Frame(Scene.FRAME);
-            Show(action);
+            Show();
             // 알림이 사라질 때까지 2초
             for (int frame = 0; frame < 2 / Scene.FRAME; frame++) Engine.Frame(Scene.FRAME);
         }
     }
 
-    static void Show(string action)
+    static void Show()
     {
-        Console.WriteLine($"[{action}]");
         if (Scene.popupPanel.activeSelf)
         {
             Console.WriteLine($"팝업: {Scene.popupText.text.Replace('\n', ' ')}");
