@@ -64,6 +64,11 @@ public class PlayTests : TestBase
         judges = JudgePresses(judgement => judgement.SetupHellMode(), (1133.3, KeyCode.D));
         Assert.Equal(new[] { JUDGE.None }, judges);
         Assert.Equal("굳", Scene.judgeText.text);
+        GearBase gear = (GearBase)Scene.Get(NoteGenerator.Instance, "gearBase");
+        Input.SetKey(KeyCode.F, true);
+        Engine.Frame(Scene.FRAME);
+        Assert.Equal(new[] { false, true, false, false }, System.Array.ConvertAll(gear.GetGearButtons(), button => button.isOn));
+        Input.SetKey(KeyCode.F, false);
 
         Judgement.Instance.AddNoobProCard(CARD.NoobPro, 100);
         Scene.RunUntil(2133.3 - 25);
@@ -95,6 +100,13 @@ public class PlayTests : TestBase
         Assert.Equal(1000 * 2.5f, note.transform.localPosition.y, 2);
         Press(KeyCode.Alpha2);
         Assert.Equal(10f, BundlePackage.user.UserSpeed);
+
+        // 화면(위 640px) 안에 들어온 노트만 보인다
+        Assert.False(note.gameObject.activeSelf);
+        Scene.RunUntil(800);
+        Assert.True(note.gameObject.activeSelf);
+        Scene.RunUntil(1400);
+        Assert.False(note.gameObject.activeSelf);
 
         BundlePackage.user.UserSpeed = 1;
         Press(KeyCode.Alpha1);
