@@ -67,7 +67,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError }
 
         readonly string path;
         readonly Func<byte[], Object> decode;

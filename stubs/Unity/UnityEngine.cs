@@ -228,7 +228,6 @@ namespace UnityEngine
 
         public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
 
-        public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 down => new Vector3(0, -1, 0);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
