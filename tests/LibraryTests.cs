@@ -61,7 +61,8 @@ public class LibraryTests : TestBase
                 Assert.Equal(5 * 44100, bundle.audioClip.samples);
             }
         }
-        Assert.InRange(hiddenCount, 10, 60);
+        // 4월 1일에는 항상 히든
+        Assert.InRange(hiddenCount, 10, System.DateTime.Now.Month == 4 && System.DateTime.Now.Day == 1 ? 300 : 60);
         Assert.Contains(ARCHIVEMENT.HideOnLordetra, BundlePackage.archivement.clears);
     }
 
