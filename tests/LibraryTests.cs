@@ -27,13 +27,16 @@ public class LibraryTests : TestBase
         File.Delete(Paths.GetMusicFilePath("NoInfo", "Sample", "info"));
         Directory.CreateDirectory(Paths.GetMusicFolderPath("NoAudio"));
         File.Copy(SampleFile("Sample_hidden1"), SampleFile("Sample_hidden2"));
+        File.Copy(SampleFile("Sample_hidden1"), SampleFile("Sample_Hidden4"));
         File.WriteAllText(Paths.GetMusicFilePath("Sample", "Sample_$info", "txt"), "");
 
         Assert.Equal(new[] { "NoInfo", "Sample" }, MusicDB.GetFolderNames().OrderBy(name => name));
         Assert.Equal(new[] { "Sample Easy", "Sample Hard" }, MusicDB.GetSheetNames("Sample").OrderBy(name => name));
         File.Delete(Paths.GetMusicFilePath("Sample", "Sample_$info", "txt"));
         PlayMusicBundle bundle = Program.Load().Single();
-        Assert.Equal(new[] { "Sample_hidden1", "Sample_hidden2" }, bundle.hidden.Select(pack => Path.GetFileNameWithoutExtension(pack.audioUrl)));
+        Assert.Equal(new[] { "Sample_hidden1", "Sample_hidden2", "Sample", "Sample_Hidden4" }, bundle.hidden.Select(pack => Path.GetFileNameWithoutExtension(pack.audioUrl)));
+        Directory.Move(Paths.GetMusicFolderPath("Sample"), Paths.GetMusicFolderPath("Hidden Sky"));
+        Assert.Equal(4, Program.Load().Single().hidden.Length);
 
         MusicDB.ClearMusicFolder();
         Assert.Empty(Program.Load());

@@ -57,11 +57,11 @@ public class MusicDB : MonoBehaviour
             switch (extension)
             {
                 case ".info":
-                    if (_path.Contains("_hidden")) continue;
+                    if (Path.GetFileName(_path).ToLower().Contains("_hidden")) continue;
                     info = LoadJsonFile<MusicInfo>(_path);
                     break;
                 case ".ogg":
-                    if (_path.Contains("_hidden")) continue;
+                    if (Path.GetFileName(_path).ToLower().Contains("_hidden")) continue;
                     clip = await LoadAudioHandler(_path);
                     rootFileName = Path.GetFileName(_path).Replace(".ogg", string.Empty);
                     break;
@@ -119,11 +119,11 @@ public class MusicDB : MonoBehaviour
                         break;
                     case ".mp4":
                         if (_path.ToLower().Contains("preview")) { previewUrl = _path; break; }
-                        if (_path.ToLower().Contains("hidden")) break;
+                        if (Path.GetFileName(_path).ToLower().Contains("hidden")) break;
                         videoUrl = _path;
                         break;
                     case ".ogg":
-                        if (!_path.ToLower().Contains("hidden"))
+                        if (!Path.GetFileName(_path).ToLower().Contains("hidden"))
                         {
                             isAudio = true;
                             audioPath = _path;
@@ -134,8 +134,8 @@ public class MusicDB : MonoBehaviour
             }
 
             // hidden 파일들을 다시 찾아서 추가합니다.
-            var hiddenVideoFile = paths.Where(path => path.ToLower().Contains("hidden") && Path.GetExtension(path) == ".mp4").OrderBy(path => path);
-            var hiddenAudioFile = paths.Where(path => path.ToLower().Contains("hidden") && Path.GetExtension(path) == ".ogg").OrderBy(path => path);
+            var hiddenVideoFile = paths.Where(path => Path.GetFileName(path).ToLower().Contains("hidden") && Path.GetExtension(path) == ".mp4").OrderBy(path => path);
+            var hiddenAudioFile = paths.Where(path => Path.GetFileName(path).ToLower().Contains("hidden") && Path.GetExtension(path) == ".ogg").OrderBy(path => path);
 
             // 영상과 사운드 파일중 갯수가 많은 것으로 Hidden 팩을 만듦
             int videoCount = hiddenVideoFile != null ? hiddenVideoFile.Count() : 0;
@@ -149,24 +149,26 @@ public class MusicDB : MonoBehaviour
             string target = "hidden";
             foreach (string path in hiddenVideoFile)
             {
-                int first = path.IndexOf(target) + target.Length;
+                int first = path.LastIndexOf(target, StringComparison.OrdinalIgnoreCase) + target.Length;
                 int last = path.IndexOf(".mp4");
                 int index = 0;
                 if (first < last)
                 {
                     index = int.Parse(path.Substring(first, last - first)) - 1;
                 }
+                while (index >= hiddenPacks.Length) hiddenPacks = hiddenPacks.Append(new MusicBundle.MusicPack(videoUrl, audioPath)).ToArray();
                 hiddenPacks[index].videoUrl = path;
             }
             foreach (string path in hiddenAudioFile)
             {
-                int first = path.IndexOf(target) + target.Length;
+                int first = path.LastIndexOf(target, StringComparison.OrdinalIgnoreCase) + target.Length;
                 int last = path.IndexOf(".ogg");
                 int index = 0;
                 if (first < last)
                 {
                     index = int.Parse(path.Substring(first, last - first)) - 1;
                 }
+                while (index >= hiddenPacks.Length) hiddenPacks = hiddenPacks.Append(new MusicBundle.MusicPack(videoUrl, audioPath)).ToArray();
                 hiddenPacks[index].audioUrl = path;
             }
             if (hiddenPacks.Length == 0) hiddenPacks = null;
