@@ -50,7 +50,7 @@ public class Judgement : Singleton<Judgement>
 
     private CARD noobProCard = CARD.None;
     private float addingRatio = 0;
-    private int noobProPersent = 0;
+    private int noobProPercent = 0;
     #endregion
 
     protected new void Start()
@@ -119,7 +119,7 @@ public class Judgement : Singleton<Judgement>
 
     protected void LateUpdate()
     {
-        UserLelease();
+        UserRelease();
 
         if (!music.isSetMusic || Windows.isShowing)
         {
@@ -137,8 +137,8 @@ public class Judgement : Singleton<Judgement>
         double currentMilliSec = (double)music.currentSample / music.maxSample * (music.maxTime * 1000);
         foreach (Note note in noteList)
         {
-            double lastResist = currentMilliSec - note.data.headMilliSec;
-            if(lastResist <= judgeMillSec[JUDGE.Miss] && note.data.headMilliSec <= music.endMilliSec)
+            double passedMilliSec = currentMilliSec - note.data.headMilliSec;
+            if(passedMilliSec <= judgeMillSec[JUDGE.Miss] && note.data.headMilliSec <= music.endMilliSec)
             {
                 newList.Add(note);
             }
@@ -264,9 +264,9 @@ public class Judgement : Singleton<Judgement>
             }
         }
         
-        if(judge >= cutJudge && noobProPersent > 0)
+        if(judge >= cutJudge && noobProPercent > 0)
         {
-            if(Random.value * 100 < noobProPersent)
+            if(Random.value * 100 < noobProPercent)
             {
                 judge = JUDGE.Perfect;
                 NoteGenerator.Instance.ActiveCard(noobProCard);
@@ -354,7 +354,7 @@ public class Judgement : Singleton<Judgement>
 
     #region Update
 
-    protected void UserLelease()
+    protected void UserRelease()
     {
         if (isAutoPlay)
         {
@@ -514,10 +514,10 @@ public class Judgement : Singleton<Judgement>
         }
     }
 
-    public void AddNoobProCard(CARD noobProCard, int noobProPersent)
+    public void AddNoobProCard(CARD noobProCard, int noobProPercent)
     {
         this.noobProCard = noobProCard;
-        this.noobProPersent = noobProPersent;
+        this.noobProPercent = noobProPercent;
     }
     #endregion
 }
