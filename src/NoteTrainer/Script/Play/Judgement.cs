@@ -62,7 +62,7 @@ public class Judgement : Singleton<Judgement>
 
         result = new ScoreBase();
 
-        judgeTypes = new JUDGE[5];
+        judgeTypes = new JUDGE[(int)JUDGE.TYPE_MAX];
         for (int i = 0; i < judgeTypes.Length; i++)
         {
             judgeTypes[i] = (JUDGE)i;
