@@ -438,9 +438,9 @@ public class RandomMusicBundle
 
 public static class BundleHandler
 {
-    public static System.Collections.Generic.List<RandomMusicBundle> Extract(PlayMusicBundle[] allBundles, int minLevel, int maxLevel)
+    public static List<RandomMusicBundle> Extract(PlayMusicBundle[] allBundles, int minLevel, int maxLevel)
     {
-        var bundleList = new System.Collections.Generic.List<RandomMusicBundle>();
+        var bundleList = new List<RandomMusicBundle>();
         
         User user = BundlePackage.user;
         UserRecord record = BundlePackage.userRecord;
@@ -451,7 +451,7 @@ public static class BundleHandler
             if (bundle.isRandom) continue;
 
             string rootFileName = bundle.rootFileName;
-            var modeList = new System.Collections.Generic.List<MODE>();
+            var modeList = new List<MODE>();
             foreach (MusicSheet sheet in bundle.MusicSheets)
             {
                 HighScoreData highScore = record.GetHighScore(rootFileName, sheet.mode, isOriginalPlus);
