@@ -53,7 +53,7 @@ public class Judgement : Singleton<Judgement>
     private int noobProPercent = 0;
     #endregion
 
-    protected new void Start()
+    protected void Start()
     {
         music = Music.Instance;
         comboUI = ComboUI.Instance;
